@@ -1,8 +1,8 @@
 /*
  * Stores and reads device activations through a shared LicenseDBContext. Every read loads the
- * owning License together with the activation. Adds and updates are written at once with
- * SaveChangesAsync. An update changes an activation the context already tracks when one with the
- * same key exists.
+ * owning License together with the activation. Adds, updates and removals are written at once
+ * with SaveChangesAsync. An update changes an activation the context already tracks when one
+ * with the same key exists.
  */
 using Microsoft.EntityFrameworkCore;
 using Security.License.Data.Interfaces;
@@ -39,6 +39,7 @@ namespace Security.License.Data
                 return false;
 
             _context.Activations.Remove(activation);
+            await _context.SaveChangesAsync();
 
             return true;
         }

@@ -132,9 +132,21 @@ namespace Security.License.Data.DataBase
             return result;
         }
 
-        public Task<bool> IsActivationValidAsync(string activationKey)
+        public async Task<bool> IsActivationValidAsync(string activationKey)
         {
-            throw new NotImplementedException();
+            var activation = await _activations.GetActivationAsync(activationKey);
+
+            if (activation is null || !activation.IsActive)
+            {
+                return false;
+            }
+
+            if (activation.DateExpires.HasValue && activation.DateExpires.Value < DateTime.Now)
+            {
+                return false;
+            }
+
+            return activation.License?.IsActive ?? false;
         }
 
         public async Task<ActivationInfo?> SaveActivationKeyAsync(ActivationInfo keyInfo)
@@ -181,14 +193,81 @@ namespace Security.License.Data.DataBase
             return result;
         }
 
-        public Task<LicenseInfo?> CreateNewLicenseAsync(NewLicenseRequest request)
+        public async Task<LicenseInfo?> CreateNewLicenseAsync(NewLicenseRequest request)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(request.CompanyName))
+            {
+                return null;
+            }
+
+            var product = await _products.GetProductByGuidAsync(request.ProductGuid);
+            if (product is null)
+            {
+                return null;
+            }
+
+            var license = new LicenseInfo
+            {
+                LicenseKey = Guid.NewGuid().ToString(),
+                CompanyName = request.CompanyName,
+                ProductGuid = request.ProductGuid,
+                IsTrial = request.IsTrial,
+                NumberOfDaysInTrial = request.NumberOfDaysInTrial,
+                DateValidUntil = request.DateValidUntil,
+                NumberOfSeats = request.NumberOfSeats
+            };
+
+            var result = await _licenses.AddLicenseAsync(license);
+
+            return result;
         }
 
-        public Task<ActivationInfo?> CreateNewActivationAsync(NewActivationRequest request)
+        public async Task<ActivationInfo?> CreateNewActivationAsync(NewActivationRequest request)
         {
-            throw new NotImplementedException();
+            var license = await _licenses.GetLicenseAsync(request.LicenseKey);
+            if (license is null || !license.IsActive)
+            {
+                return null;
+            }
+
+            if (!request.IsOffline && request.CompanyName != license.CompanyName)
+            {
+                return null;
+            }
+
+            var product = await _products.GetProductByGuidAsync(request.ProductGuid);
+            if (product is null)
+            {
+                return null;
+            }
+
+            var existing = await HasActiveActivationKeyAsync(request.LicenseKey, request.ProductGuid, request.HardwareID);
+            if (existing is not null)
+            {
+                return existing;
+            }
+
+            if (license.NumberOfActiveSeats >= license.NumberOfSeats)
+            {
+                return null;
+            }
+
+            var activation = new ActivationInfo
+            {
+                ActivationKey = Guid.NewGuid().ToString(),
+                LicenseKey = request.LicenseKey,
+                ProductGuid = request.ProductGuid,
+                HardwareID = request.HardwareID,
+                HardwareName = request.HardwareName,
+                HardwareDescription = request.HardwareDescription,
+                IsOffline = request.IsOffline,
+                IsTrial = license.IsTrial,
+                DateExpires = license.DateValidUntil
+            };
+
+            var result = await _activations.AddActivation(activation);
+
+            return result;
         }
 
 
