@@ -21,12 +21,12 @@ namespace Security.License.Data
             _context = context;
         }
 
-        public async Task<ActivationInfo> AddActivation(ActivationInfo ActivationInfo)
+        public async Task<ActivationInfo> AddActivation(ActivationInfo activationInfo)
         {
-            await _context.Activations.AddAsync(ActivationInfo);
+            await _context.Activations.AddAsync(activationInfo);
             await _context.SaveChangesAsync();
 
-            return ActivationInfo;
+            return activationInfo;
         }
 
         public async Task<bool> DeleteActivation(string activationKey)
@@ -66,24 +66,24 @@ namespace Security.License.Data
                 .ToListAsync();
         }
 
-        public async Task<ActivationInfo> UpdateActivation(ActivationInfo ActivationInfo)
+        public async Task<ActivationInfo> UpdateActivation(ActivationInfo activationInfo)
         {
             // An activation with this key may already be tracked, for example after
             // GetActivationAsync on this context. Attaching the passed instance with Update would
             // then clash with that tracked instance, so the tracked one is changed instead.
-            var activation = _context.ChangeTracker.Entries<ActivationInfo>().Where(e => e.Entity.ActivationKey == ActivationInfo.ActivationKey).FirstOrDefault();
+            var activation = _context.ChangeTracker.Entries<ActivationInfo>().Where(e => e.Entity.ActivationKey == activationInfo.ActivationKey).FirstOrDefault();
             if (activation!=null)
             {
                 // Only DateDisabled and IsActive are copied onto the tracked entity, so other
                 // changed fields of the argument are not written in this branch. The returned
                 // object is the argument, not the tracked entity.
-                activation.Entity.DateDisabled = ActivationInfo.DateDisabled;
-                activation.Entity.IsActive = ActivationInfo.IsActive;
+                activation.Entity.DateDisabled = activationInfo.DateDisabled;
+                activation.Entity.IsActive = activationInfo.IsActive;
             }
             else
-                _context.Activations.Update(ActivationInfo);
+                _context.Activations.Update(activationInfo);
             await _context.SaveChangesAsync();
-            return ActivationInfo;
+            return activationInfo;
         }
     }
 }

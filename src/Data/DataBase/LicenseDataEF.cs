@@ -115,7 +115,7 @@ namespace Security.License.Data.DataBase
             return result;
         }
 
-        public async Task<ActivationInfo?> HasActiveActivationKeyAsync(string licenseKey, Guid productuGuid, string hardwareID)
+        public async Task<ActivationInfo?> HasActiveActivationKeyAsync(string licenseKey, Guid productGuid, string hardwareID)
         {
             var license = await _licenses.GetLicenseAsync(licenseKey);
 
@@ -126,7 +126,7 @@ namespace Security.License.Data.DataBase
             };
 
             var result = activations.Where(a => a.HardwareID == hardwareID
-                && a.ProductGuid == productuGuid
+                && a.ProductGuid == productGuid
                 && a.IsActive).FirstOrDefault();
 
             return result;

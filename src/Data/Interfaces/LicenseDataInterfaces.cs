@@ -7,8 +7,8 @@ namespace Security.License.Data.Interfaces
 
         Task<ActivationInfo?> GetActivationAsync(string activationKey);
         Task<IEnumerable<ActivationInfo>?> GetAllActivationForLicenseKeyAsync(string licenseKey);
-        Task<ActivationInfo?> AddActivation(ActivationInfo ActivationInfo);
-        Task<ActivationInfo?> UpdateActivation(ActivationInfo ActivationInfo);
+        Task<ActivationInfo?> AddActivation(ActivationInfo activationInfo);
+        Task<ActivationInfo?> UpdateActivation(ActivationInfo activationInfo);
         Task<bool> DeleteActivation(string activationKey);
         Task<IEnumerable<ActivationInfo>?> GetAllActivationKeysAsync();
 
