@@ -28,12 +28,10 @@ namespace Security.License.Data.DataBase
         public bool IsValidUser { get; private set; } = false;
         public async Task<bool> HasActiveLicenseKeyAsync(Guid productGuid, string company)
         {
-            bool isValid = false;
-
             var listOfLicense = await _licenses.GetLicensesForCompanyAsync(company);
             if (listOfLicense is null)
             {
-                return isValid;
+                return false;
             }
 
             var license = listOfLicense.FirstOrDefault(l => l.ProductGuid == productGuid);
@@ -49,12 +47,10 @@ namespace Security.License.Data.DataBase
 
         public async Task<bool> HasActiveLicenseKeyAsync(string company)
         {
-            bool isValid = false;
-
             var listOfLicense = await _licenses.GetLicensesForCompanyAsync(company);
             if (listOfLicense is null)
             {
-                return isValid;
+                return false;
             }
 
             var license = listOfLicense.FirstOrDefault();
@@ -70,49 +66,37 @@ namespace Security.License.Data.DataBase
 
         public async Task<ActivationInfo?> GetActivationKeyInfoAsync(string activationKey)
         {
-            var result = await _activations.GetActivationAsync(activationKey);
-
-            return result;
+            return await _activations.GetActivationAsync(activationKey);
         }
 
         public async Task<LicenseInfo?> GetLicenseKeyInfoAsync(string licenseKey)
         {
 
-            var result = await _licenses.GetLicenseAsync(licenseKey);
-
-            return result;
+            return await _licenses.GetLicenseAsync(licenseKey);
         }
 
         public async Task<IEnumerable<ActivationInfo>?> GetListOfActivationKeysForLicenseKeyAsync(string licenseKey)
         {
 
-            var result = await _activations.GetAllActivationForLicenseKeyAsync(licenseKey);
-
-            return result;
+            return await _activations.GetAllActivationForLicenseKeyAsync(licenseKey);
         }
 
         public async Task<IEnumerable<LicenseInfo>?> GetListOfLicenseKeysAsync()
         {
 
-            var result = await _licenses.GetAllLicenses();
-
-            return result;
+            return await _licenses.GetAllLicenses();
         }
 
         public async Task<IEnumerable<ProductInfo>?> GetListOfProductsAsync()
         {
-            var result = await _products.GetAllProducts();
-
-            return result;
+            return await _products.GetAllProducts();
         }
 
         public async Task<int> GetNumberOfActiveSeatsAsync(string licenseKey)
         {
             var license = await _licenses.GetLicenseAsync(licenseKey);
 
-            var result = license?.Activations?.Where(a => a.IsActive).Count() ?? 0;
-
-            return result;
+            return license?.Activations?.Where(a => a.IsActive).Count() ?? 0;
         }
 
         public async Task<ActivationInfo?> HasActiveActivationKeyAsync(string licenseKey, Guid productGuid, string hardwareID)
@@ -123,13 +107,11 @@ namespace Security.License.Data.DataBase
             if (activations is null)
             {
                 return null;
-            };
+            }
 
-            var result = activations.Where(a => a.HardwareID == hardwareID
+            return activations.Where(a => a.HardwareID == hardwareID
                 && a.ProductGuid == productGuid
                 && a.IsActive).FirstOrDefault();
-
-            return result;
         }
 
         public async Task<bool> IsActivationValidAsync(string activationKey)
@@ -151,46 +133,34 @@ namespace Security.License.Data.DataBase
 
         public async Task<ActivationInfo?> SaveActivationKeyAsync(ActivationInfo keyInfo)
         {
-            var result = await _activations.AddActivation(keyInfo);
-
-            return result;
+            return await _activations.AddActivation(keyInfo);
         }
 
         public async Task<LicenseInfo?> SaveLicenseKeysAsync(LicenseInfo keyInfo)
         {
-            var result = await _licenses.AddLicenseAsync(keyInfo);
-
-            return result;
+            return await _licenses.AddLicenseAsync(keyInfo);
         }
 
         public async Task<ActivationInfo?> UpdateActivationKeyAsync(ActivationInfo keyInfo)
         {
-            var result = await _activations.UpdateActivation(keyInfo);
-
-            return result;
+            return await _activations.UpdateActivation(keyInfo);
         }
 
         public async Task<ActivationInfo?> UpdateActivationKeyLastSeenAsync(ActivationInfo keyInfo)
         {
             keyInfo.DateLastSeen = DateTime.Now; 
             
-            var result = await _activations.UpdateActivation(keyInfo);
-
-            return result;
+            return await _activations.UpdateActivation(keyInfo);
         }
 
         public async Task<LicenseInfo?> UpdateLicenseKeysAsync(LicenseInfo keyInfo)
         {
-            var result = await _licenses.UpdateLicenseAsync(keyInfo);
-
-            return result;
+            return await _licenses.UpdateLicenseAsync(keyInfo);
         }
 
         public async Task<ProductInfo?> GetProductByGuidAsync(Guid productGuid)
         {
-            var result = await _products.GetProductByGuidAsync(productGuid);
-
-            return result;
+            return await _products.GetProductByGuidAsync(productGuid);
         }
 
         public async Task<LicenseInfo?> CreateNewLicenseAsync(NewLicenseRequest request)
@@ -217,9 +187,7 @@ namespace Security.License.Data.DataBase
                 NumberOfSeats = request.NumberOfSeats
             };
 
-            var result = await _licenses.AddLicenseAsync(license);
-
-            return result;
+            return await _licenses.AddLicenseAsync(license);
         }
 
         public async Task<ActivationInfo?> CreateNewActivationAsync(NewActivationRequest request)
@@ -265,9 +233,7 @@ namespace Security.License.Data.DataBase
                 DateExpires = license.DateValidUntil
             };
 
-            var result = await _activations.AddActivation(activation);
-
-            return result;
+            return await _activations.AddActivation(activation);
         }
 
 
